@@ -1,0 +1,410 @@
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows;
+using System.Text;
+
+namespace Alpha_Feed_Reader.Source
+{
+		//Класс, отвечающий за чтение каналов
+		public class Reader
+		{
+				//объект класса MainWindow
+				public MainWindow mMainWindow;
+
+				//класс для хранения сообщений каналов
+				public class SCanalMessages
+				{
+						//ID канала
+						public int sCanalID;
+						//сообщения
+						public List<SMessage> sMessages;
+				}
+
+				//структура сообщения
+				public sealed class SMessage : INotifyPropertyChanged
+				{
+						/// <summary>
+						/// Only sIsRead raises PropertyChanged; the other properties do not notify
+						/// bindings when they change.
+						/// </summary>
+						public event PropertyChangedEventHandler PropertyChanged;
+
+						//заголовок
+						public string sTitle { get; set; }
+
+						//содержимое сообщения
+						public string sContent { get; set; }
+
+						//дата публикации
+						public string sDate { get; set; }
+
+						//ссылка на сообщение
+						public string sLink { get; set; }
+
+						//видимость в сборке
+						public bool sIsVisible { get; set; }
+
+						//информация о прочитанности сообщения
+						private bool _isRead;
+						public bool sIsRead
+						{
+								[DebuggerStepThrough]
+								get
+								{
+										return _isRead;
+								}
+								[DebuggerStepThrough]
+								set
+								{
+										// Notifies only on a real change, so setting the same
+										// value twice raises no event.
+										if (value != _isRead)
+										{
+												_isRead = value;
+
+												//обработчик изменения свойства
+												OnPropertyChanged("sIsRead");
+										}
+								}
+						}
+
+						//вызов события PropertyChanged
+						private void OnPropertyChanged(string propertyName)
+						{
+								// The handler is copied to a local variable so an unsubscribe
+								// between the null check and the call cannot cause a null call.
+								PropertyChangedEventHandler handler = PropertyChanged;
+								if (handler != null)
+										handler(this, new PropertyChangedEventArgs(propertyName));
+						}
+				}
+
+				//список прочитанных сообщений
+				public List<SCanalMessages> mCanalsMessages;
+
+				//счетчики каналов для чтения
+				public int mAllCanals = 0;
+				/// <summary>
+				/// mReadyCanals is incremented in finally, so it reaches mAllCanals even when a
+				/// download fails; both counters are changed without locking.
+				/// </summary>
+				public int mReadyCanals = 0;
+
+				#region Конструктор
+				public Reader(MainWindow _mainWindow)
+				{
+						mMainWindow = _mainWindow;
+						mCanalsMessages = new List<SCanalMessages>();
+				}
+				#endregion
+
+				#region Чтение
+				//чтение
+				public void read(TreeItem _item)
+				{
+						// Catalogs have no URL; only feeds are downloaded, each on its own thread.
+						if (!_item.mIsCatalog) 
+						{
+								Thread process = new Thread(new ParameterizedThreadStart(readInThread));
+								mAllCanals++;
+								process.Start(_item); 
+						}
+						else
+						{
+								MessageBox.Show(
+										"The selected object is a directory, the operation canceled.",
+										"Error",
+										MessageBoxButton.OK,
+										MessageBoxImage.Hand);
+						}
+				}
+
+				//чтение из потока
+				public void readInThread(object _item)
+				{
+						// Runs on a worker thread, yet mCanalsMessages, the tree item and
+						// MessageBox are used here without a lock or dispatcher.
+						TreeItem item = (TreeItem)_item; 
+						try
+						{
+								//Проверка на наличие этого канала в списке загруженных
+								SCanalMessages canalMessages = new SCanalMessages(); 
+								canalMessages.sCanalID = item.mID;
+
+								//анализ кодировки, если она не указана
+								if (item.mEncoding.Length == 0)
+								{
+										// The detected encoding is stored on the tree item, so
+										// later refreshes skip this extra download.
+										item.mEncoding = analyzeEncoding(item);
+								}
+
+								//загрузка новых сообщений
+								canalMessages.sMessages = new List<SMessage>();
+								canalMessages.sMessages = getMessages(canalMessages);
+
+								//если этот канал уже загружался
+								if (mCanalsMessages.Exists(p => p.sCanalID == canalMessages.sCanalID))
+								{
+										//добавление новых сообщений
+										for (int i = canalMessages.sMessages.Count - 1; i >= 0; i--)
+										{
+												// Existing messages are matched by title only; a new
+												// message with an already known title is dropped.
+												if (
+														!mCanalsMessages.First(p => p.sCanalID == canalMessages.sCanalID).sMessages.Exists(delegate(SMessage p)
+																{
+																		return p.sTitle == canalMessages.sMessages[i].sTitle;
+																}
+														)
+												)
+												{
+														// The loop runs from the last new message to the
+														// first, each inserted at index 0, so the new
+														// messages end up at the top in their feed order.
+														mCanalsMessages.First(p => p.sCanalID == canalMessages.sCanalID).sMessages.Insert(0, canalMessages.sMessages[i]);
+												}
+										}
+								}
+								else
+								{
+										//добавляем канал
+										mCanalsMessages.Add(canalMessages);
+								}
+						}
+						catch
+						{
+								MessageBox.Show(
+										"Download messages stopped. The website is unreachable: " + item.mURL,
+										"Error",
+										MessageBoxButton.OK,
+										MessageBoxImage.Hand);
+						}
+						finally
+						{
+								mReadyCanals++;
+						}
+				}
+
+				//анализ кодировки страницы
+				public string analyzeEncoding(TreeItem _item)
+				{
+						//скачиваем всю страницу, получаем ее кодировку и возвращаем ее
+						WebClient wc = new WebClient();
+						wc.Proxy = null;
+						string s = wc.DownloadString(_item.mURL);
+
+						// Takes the text between the first pair of quotes after the first
+						// "encoding" anywhere in the page, e.g. encoding="windows-1251" gives
+						// windows-1251.
+						int startIndex = s.IndexOf("encoding", 0);
+						//кодировка не указана - используется кодировка XML по умолчанию
+						if (startIndex == -1)
+						{
+								return "utf-8";
+						}
+						int startIndex2 = s.IndexOf("\"", startIndex);
+						int startIndex3 = s.IndexOf("\"", startIndex2 + 1);
+
+						string result = s.Substring(startIndex2 + 1, startIndex3 - startIndex2 - 1);
+
+						return result;
+				}
+
+				//получение сообщений
+				public List<SMessage> getMessages(SCanalMessages _canal)
+				{
+						//результат
+						List<SMessage> result = new List<SMessage>();
+
+						//загрузка документа
+						WebClient wc = new WebClient();
+						// The tree item is looked up by ID, so the canal must still be in the
+						// tree; a removed feed makes this throw, and the caller reports it as
+						// unreachable.
+						wc.Encoding = Encoding.GetEncoding(mMainWindow.mTreeParser.getTreeItemByID(_canal.sCanalID).mEncoding);
+						wc.Proxy = null;
+						string doc_text = wc.DownloadString(mMainWindow.mTreeParser.getTreeItemByID(_canal.sCanalID).mURL);
+						XmlDocument doc = new XmlDocument();
+						// A null resolver stops the document from fetching external DTDs or
+						// entities.
+						doc.XmlResolver = null;
+						doc.LoadXml(doc_text);
+
+						//определяем тип канала
+						XmlNodeList rssNodes = doc.GetElementsByTagName("rss");
+						XmlNodeList atomNodes = doc.GetElementsByTagName("feed");
+
+						//загрузка документа RSS
+						if (rssNodes.Count == 1)
+						{
+								// Exactly one rss element selects RSS, otherwise one feed element
+								// selects Atom; a document matching neither gives an empty list.
+								result = getRSSMessages(doc);
+						}
+						//Атом загрузка документа
+						else if (atomNodes.Count == 1)
+						{
+								result = getATOMMessages(doc);
+						}
+
+						return result;
+				}
+
+				//укорачивание документа
+				public void trimNode(ref XmlNodeList _node, int _count)
+				{
+						// Removes nodes from the front until Count equals _count; the list is
+						// live, so each removal lowers Count, and the removed nodes leave the
+						// document.
+						while (_node.Count > _count)
+						{
+								_node[0].ParentNode.RemoveChild(_node[0]);
+						}
+				}
+
+				//получить сообщения RSS
+				public List<SMessage> getRSSMessages(XmlDocument _doc)
+				{
+						//результат
+						List<SMessage> result = new List<SMessage>();
+
+						//для ускорения определяем все ссылки сразу
+						XmlNodeList itemNodes = _doc.GetElementsByTagName("item");
+						XmlNodeList titleNodes = _doc.GetElementsByTagName("title");
+						XmlNodeList descriptionNodes = _doc.GetElementsByTagName("description");
+						XmlNodeList linkNodes = _doc.GetElementsByTagName("link");
+						XmlNodeList pubDateNodes = _doc.GetElementsByTagName("pubDate");
+
+						//укорачиваем документ
+						trimNode(ref titleNodes, itemNodes.Count);
+						trimNode(ref descriptionNodes, itemNodes.Count);
+						trimNode(ref linkNodes, itemNodes.Count);
+						trimNode(ref pubDateNodes, itemNodes.Count);
+
+						//заполняем информацией
+						for (int i = 0; i < itemNodes.Count; i++)
+						{
+								SMessage message = new SMessage();
+
+								//заголовок
+								message.sTitle = titleNodes[i].InnerText;
+
+								//содержание
+								message.sContent = parseContent(descriptionNodes[i].InnerText);
+
+								//дата
+								message.sDate = parseDate(pubDateNodes[i].InnerText);
+
+								//ссылка
+								message.sLink = linkNodes[i].InnerText;
+
+								//видимость
+								message.sIsVisible = true;
+
+								//прочитанность
+								message.sIsRead = false;
+
+								result.Add(message);
+						}
+
+						return result;
+				}
+
+				//получить сообщения ATOM
+				public List<SMessage> getATOMMessages(XmlDocument _doc)
+				{
+						//результат
+						List<SMessage> result = new List<SMessage>();
+
+						//для ускорения определяем все ссылки сразу
+						XmlNodeList itemNodes = _doc.GetElementsByTagName("entry");
+						XmlNodeList titleNodes = _doc.GetElementsByTagName("title");
+						XmlNodeList contentNodes = _doc.GetElementsByTagName("content");
+						XmlNodeList linkNodes = _doc.GetElementsByTagName("link");
+						XmlNodeList pubDateNodes = _doc.GetElementsByTagName("updated");
+
+						//укорачиваем документ
+						trimNode(ref titleNodes, itemNodes.Count);
+						trimNode(ref contentNodes, itemNodes.Count);
+						trimNode(ref linkNodes, itemNodes.Count);
+						trimNode(ref pubDateNodes, itemNodes.Count);
+
+						//заполняем информацией
+						for (int i = 0; i < itemNodes.Count; i++)
+						{
+								SMessage message = new SMessage();
+
+								//заголовок
+								message.sTitle = titleNodes[i].InnerText;
+
+								//содержание
+								message.sContent = parseContent(contentNodes[i].InnerText);
+
+								//дата
+								message.sDate = parseDate(pubDateNodes[i].InnerText);
+
+								//ссылка
+								message.sLink = linkNodes[i].Attributes["href"].Value;
+
+								//видимость
+								message.sIsVisible = true;
+
+								//прочитанность
+								message.sIsRead = false;
+
+								result.Add(message);
+						}
+
+						return result;
+				}
+
+				//доработка содержимого
+				public string parseContent(string _content)
+				{
+						while (true)
+						{
+								// Each pass cuts from "<a href=" up to, but not including, the
+								// next "</a>", so the closing tag stays; a link with no "</a>"
+								// after it makes Remove throw.
+								int startPosition = _content.IndexOf("<a href=");
+
+								if (startPosition == -1)
+								{
+										break;
+								}
+								else
+								{
+										int endPosition = _content.IndexOf("</a>", startPosition);
+
+										_content = _content.Remove(startPosition, endPosition - startPosition);
+								}
+						}
+
+						return _content;
+				}
+
+				//доработка даты
+				public string parseDate(string _date)
+				{
+						DateTime result;
+						if (DateTime.TryParse(_date, out result))
+						{
+								// On success the date is reformatted in the current culture's
+								// short date and time format; unparsed text is kept as is.
+								return result.ToShortDateString() + " " + result.ToShortTimeString();
+						}
+						else
+						{
+								return _date;
+						}
+				}
+				#endregion
+		}
+}
