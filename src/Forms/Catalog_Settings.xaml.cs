@@ -5,7 +5,7 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using System.Timers;
 using System.Windows.Media.Effects;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Alpha_Feed_Reader.Source;
 
 
