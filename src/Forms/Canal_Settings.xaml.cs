@@ -68,6 +68,7 @@ namespace Alpha_Feed_Reader.Forms
                 string oldName = mEditItem.mName;
                 mEditItem.mName = name_value.Text;
                 mEditItem.mDescription = description_value.Text;
+                mEditItem.mURL = url_value.Text;
                 // Only a changed parent path moves the item; a rename alone stays in place with
                 // the same object.
                 if (mEditItem.mPath != parent_catalog_value.Text)

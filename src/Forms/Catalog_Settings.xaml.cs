@@ -86,10 +86,10 @@ namespace Alpha_Feed_Reader.Forms
                     // The path must be set before setLinksForItems so the links of the folder's
                     // children follow the new location.
                     mEditItem.mPath = parent_catalog_value.Text;
-                    // Unlike a channel, a folder has children, so their links are set again after
-                    // the move.
-                    mMainWindow.mTree.setLinksForItems(mEditItem);
                 }
+                // Unlike a channel, a folder has children, so their links are set again after
+                // the move or the rename.
+                mMainWindow.mTree.setLinksForItems(mEditItem);
             }         
             this.Close();
         }
