@@ -1,4 +1,11 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
 using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
 using Alpha_Feed_Reader.Forms;
 using Alpha_Feed_Reader.Resources;
 using Alpha_Feed_Reader.Source;
@@ -14,6 +21,10 @@ namespace Alpha_Feed_Reader
         private Settings mSettings;
         private LoadSave mLoadSave;
         private Archives mArchives;
+        //watches the counters of the reader while downloads run
+        private DispatcherTimer mStatusTimer;
+        //number of messages before the running round of downloads
+        private int mMessagesBefore;
 
         #region Constructor
         public MainWindow()
@@ -33,6 +44,11 @@ namespace Alpha_Feed_Reader
 
             tree_view.ItemsSource = mTree.mTree;
             setTexts();
+
+            mStatusTimer = new DispatcherTimer();
+            mStatusTimer.Interval = TimeSpan.FromMilliseconds(500);
+            mStatusTimer.Tick += status_timer_Tick;
+            mStatusTimer.Start();
         }
 
         //Sets the texts of the window from Strings
@@ -43,6 +59,12 @@ namespace Alpha_Feed_Reader
             add_canal_menu.Header = Strings.add_canal;
             edit_menu.Header = Strings.edit;
             delete_menu.Header = Strings.delete;
+            operations_menu.Header = Strings.operations;
+            refresh_selected_menu.Header = Strings.refresh_selected;
+            refresh_canals_menu.Header = Strings.refresh_canals;
+            title_column.Header = Strings.title;
+            date_column.Header = Strings.date;
+            status_value.Text = Strings.no_operations;
         }
         #endregion
 
@@ -113,6 +135,107 @@ namespace Alpha_Feed_Reader
         {
             mLoadSave.save();
             tree_view.Items.Refresh();
+        }
+        #endregion
+
+        #region Downloading
+        private void refresh_selected_Click(object sender, RoutedEventArgs e)
+        {
+            TreeItem item = tree_view.SelectedItem as TreeItem;
+            if (item != null)
+                read(item);
+        }
+
+        private void refresh_canals_Click(object sender, RoutedEventArgs e)
+        {
+            readCanals(mTree.mTree);
+        }
+
+        //Downloads every canal of the catalogs, walking down into their catalogs
+        private void readCanals(ObservableCollection<TreeItem> _items)
+        {
+            foreach (TreeItem item in _items)
+            {
+                if (item.mIsCatalog)
+                    readCanals(item.mItems);
+                else
+                    read(item);
+            }
+        }
+
+        //The first download of a round counts the messages there were before it
+        private void read(TreeItem _item)
+        {
+            if (mReader.mAllCanals == 0)
+                mMessagesBefore = countMessages();
+            mReader.read(_item);
+        }
+
+        private int countMessages()
+        {
+            return mReader.mCanalsMessages.Sum(p => p.sMessages.Count);
+        }
+
+        //When every started canal is ready, the round ends: its messages are shown and saved
+        private void status_timer_Tick(object sender, EventArgs e)
+        {
+            if (mReader.mAllCanals == 0)
+                return;
+
+            if (mReader.mReadyCanals < mReader.mAllCanals)
+            {
+                status_value.Text = Strings.status + ": " + mReader.mReadyCanals + " / " + mReader.mAllCanals;
+                return;
+            }
+
+            mReader.mAllCanals = 0;
+            mReader.mReadyCanals = 0;
+            status_value.Text = Strings.no_operations;
+            showMessages();
+            mArchives.saveArchive();
+            mLoadSave.save();
+        }
+        #endregion
+
+        #region Reading messages
+        private void tree_view_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            showMessages();
+        }
+
+        //Lists the messages of the selected canal
+        private void showMessages()
+        {
+            TreeItem item = tree_view.SelectedItem as TreeItem;
+            Reader.SCanalMessages canal = item == null ? null : mReader.mCanalsMessages.Find(p => p.sCanalID == item.mID);
+            messages_list.ItemsSource = canal == null ? null : canal.sMessages;
+            messages_list.Items.Refresh();
+        }
+
+        private void messages_list_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            Reader.SMessage message = messages_list.SelectedItem as Reader.SMessage;
+            if (message != null)
+            {
+                message.sIsRead = true;
+                // The content is HTML; the charset line lets the browser show text beyond ASCII,
+                // and keeps the string from being empty, which NavigateToString refuses.
+                content_browser.NavigateToString("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">" + message.sContent);
+            }
+        }
+
+        //Opens the link of the message in the default browser
+        private void messages_list_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            Reader.SMessage message = messages_list.SelectedItem as Reader.SMessage;
+            if (message != null)
+                Process.Start(message.sLink);
+        }
+
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            mArchives.saveArchive();
+            mLoadSave.save();
         }
         #endregion
     }
