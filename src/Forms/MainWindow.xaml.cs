@@ -23,6 +23,8 @@ namespace Alpha_Feed_Reader
         private Archives mArchives;
         //watches the counters of the reader while downloads run
         private DispatcherTimer mStatusTimer;
+        //downloads all canals every sRefreshFrequency seconds
+        private DispatcherTimer mRefreshTimer;
         //number of messages before the running round of downloads
         private int mMessagesBefore;
 
@@ -49,6 +51,13 @@ namespace Alpha_Feed_Reader
             mStatusTimer.Interval = TimeSpan.FromMilliseconds(500);
             mStatusTimer.Tick += status_timer_Tick;
             mStatusTimer.Start();
+
+            mRefreshTimer = new DispatcherTimer();
+            mRefreshTimer.Tick += refresh_canals_Click;
+            applySettings();
+
+            if (mSettings.mSettings.sDownloadInStart)
+                readCanals(mTree.mTree);
         }
 
         //Sets the texts of the window from Strings
@@ -65,6 +74,11 @@ namespace Alpha_Feed_Reader
             title_column.Header = Strings.title;
             date_column.Header = Strings.date;
             status_value.Text = Strings.no_operations;
+            other_menu.Header = Strings.other;
+            settings_menu.Header = Strings.settings;
+            exit_menu.Header = Strings.exit;
+            show_menu.Header = Strings.show;
+            close_app_menu.Header = Strings.close_app;
         }
         #endregion
 
@@ -146,7 +160,7 @@ namespace Alpha_Feed_Reader
                 read(item);
         }
 
-        private void refresh_canals_Click(object sender, RoutedEventArgs e)
+        private void refresh_canals_Click(object sender, EventArgs e)
         {
             readCanals(mTree.mTree);
         }
@@ -194,6 +208,10 @@ namespace Alpha_Feed_Reader
             showMessages();
             mArchives.saveArchive();
             mLoadSave.save();
+
+            int newMessages = countMessages() - mMessagesBefore;
+            if (mSettings.mSettings.sShowNotifies && newMessages > 0)
+                tray_icon.ShowNotification(Title, Strings.download_messages + ": " + newMessages);
         }
         #endregion
 
@@ -236,6 +254,55 @@ namespace Alpha_Feed_Reader
         {
             mArchives.saveArchive();
             mLoadSave.save();
+        }
+        #endregion
+
+        #region Settings and tray
+        private void settings_Click(object sender, RoutedEventArgs e)
+        {
+            SettingsWindow window = new SettingsWindow(mSettings);
+            window.Owner = this;
+            window.ShowDialog();
+            // The window writes the interval it reads even when it is then cancelled; loading the
+            // file again keeps only what OK saved.
+            mSettings.load();
+            applySettings();
+        }
+
+        //Automatic refresh runs while it is set and its interval is at least one second
+        private void applySettings()
+        {
+            mRefreshTimer.Stop();
+            if (mSettings.mSettings.sAutomaticRefresh && mSettings.mSettings.sRefreshFrequency >= 1)
+            {
+                mRefreshTimer.Interval = TimeSpan.FromSeconds(mSettings.mSettings.sRefreshFrequency);
+                mRefreshTimer.Start();
+            }
+        }
+
+        private void Window_StateChanged(object sender, EventArgs e)
+        {
+            if (WindowState == WindowState.Minimized && mSettings.mSettings.sHideToTray)
+                Hide();
+        }
+
+        private void show_Click(object sender, RoutedEventArgs e)
+        {
+            Show();
+            WindowState = WindowState.Normal;
+            Activate();
+        }
+
+        //Closing saves the messages and the tree
+        private void exit_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            tray_icon.Dispose();
+            Application.Current.Shutdown();
         }
         #endregion
     }

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using Microsoft.Win32;
 using System.Diagnostics;
+using Alpha_Feed_Reader.Resources;
 using Alpha_Feed_Reader.Source;
 using System.Windows.Media;
 
@@ -19,6 +20,16 @@ namespace Alpha_Feed_Reader.Forms
             InitializeComponent();
 
             mSettings = _settings;
+
+            //тексты окна на выбранном языке
+            Title = Strings.settings;
+            automatic_refresh_value.Content = Strings.autom_refresh;
+            refresh_every_label.Text = Strings.refresh_every;
+            hide_value.Content = Strings.hide_to_tray;
+            download_start_value.Content = Strings.download_messages;
+            show_notifies_value.Content = Strings.show_notifies;
+            autostart_value.Content = Strings.hide_to_tray_in_start;
+            cancel_button.Content = Strings.cancel;
 
             automatic_refresh_value.IsChecked = mSettings.mSettings.sAutomaticRefresh;
             autostart_value.IsChecked = mSettings.mSettings.sAutostart;
