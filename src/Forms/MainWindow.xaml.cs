@@ -2,8 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Alpha_Feed_Reader.Forms;
@@ -76,6 +78,8 @@ namespace Alpha_Feed_Reader
             status_value.Text = Strings.no_operations;
             other_menu.Header = Strings.other;
             settings_menu.Header = Strings.settings;
+            languages_menu.Header = Strings.languages;
+            about_menu.Header = Strings.about;
             exit_menu.Header = Strings.exit;
             show_menu.Header = Strings.show;
             close_app_menu.Header = Strings.close_app;
@@ -230,7 +234,7 @@ namespace Alpha_Feed_Reader
             messages_list.Items.Refresh();
         }
 
-        private void messages_list_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        private void messages_list_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             Reader.SMessage message = messages_list.SelectedItem as Reader.SMessage;
             if (message != null)
@@ -278,6 +282,20 @@ namespace Alpha_Feed_Reader
                 mRefreshTimer.Interval = TimeSpan.FromSeconds(mSettings.mSettings.sRefreshFrequency);
                 mRefreshTimer.Start();
             }
+        }
+
+        //Strings answers in the chosen language from now on, and the texts of this window are set again
+        private void language_Click(object sender, RoutedEventArgs e)
+        {
+            Strings.Culture = new CultureInfo((E_LANG)((MenuItem)sender).Tag == E_LANG.L_PL ? "pl" : "en");
+            setTexts();
+        }
+
+        private void about_Click(object sender, RoutedEventArgs e)
+        {
+            AboutWindow window = new AboutWindow();
+            window.Owner = this;
+            window.ShowDialog();
         }
 
         private void Window_StateChanged(object sender, EventArgs e)
