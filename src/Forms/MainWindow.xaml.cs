@@ -267,9 +267,6 @@ namespace Alpha_Feed_Reader
             SettingsWindow window = new SettingsWindow(mSettings);
             window.Owner = this;
             window.ShowDialog();
-            // The window writes the interval it reads even when it is then cancelled; loading the
-            // file again keeps only what OK saved.
-            mSettings.load();
             applySettings();
         }
 

@@ -56,14 +56,17 @@ namespace Alpha_Feed_Reader.Forms
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             //Проверка интервала автообновления
-            if (!int.TryParse(refresh_every_value.Text.Trim(), out mSettings.mSettings.sRefreshFrequency))
+            int refreshFrequency;
+            if (!int.TryParse(refresh_every_value.Text.Trim(), out refreshFrequency))
             {
-                // A non-number leaves the window open with the box marked red; nothing is saved
-                // and the registry is not touched.
+                // A non-number leaves the window open with the box marked red; nothing is saved,
+                // not even in memory, and the registry is not touched.
                 refresh_every_value.Background = new SolidColorBrush(Color.FromRgb(255, 0, 0));
             }
             else
             {
+                mSettings.mSettings.sRefreshFrequency = refreshFrequency;
+
                 // A value below 1 only turns the box red; the remaining settings are still saved
                 // and the window closes, so the stored interval can end up as 0 or negative.
                 if (mSettings.mSettings.sRefreshFrequency < 1)
