@@ -250,7 +250,7 @@ namespace Alpha_Feed_Reader
         private void messages_list_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             Reader.SMessage message = messages_list.SelectedItem as Reader.SMessage;
-            if (message != null)
+            if (message != null && !string.IsNullOrEmpty(message.sLink))
                 Process.Start(message.sLink);
         }
 

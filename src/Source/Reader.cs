@@ -92,7 +92,7 @@ namespace Alpha_Feed_Reader.Source
 				public int mAllCanals = 0;
 				/// <summary>
 				/// mReadyCanals is incremented in finally, so it reaches mAllCanals even when a
-				/// download fails; both counters are changed without locking.
+				/// download fails; the download threads increment it atomically.
 				/// </summary>
 				public int mReadyCanals = 0;
 
@@ -128,8 +128,8 @@ namespace Alpha_Feed_Reader.Source
 				//чтение из потока
 				public void readInThread(object _item)
 				{
-						// Runs on a worker thread, yet mCanalsMessages, the tree item and
-						// MessageBox are used here without a lock or dispatcher.
+						// Runs on a worker thread: mCanalsMessages is locked while it is read and
+						// changed; the tree item and MessageBox are used without a dispatcher.
 						TreeItem item = (TreeItem)_item; 
 						try
 						{
@@ -150,32 +150,35 @@ namespace Alpha_Feed_Reader.Source
 								canalMessages.sMessages = getMessages(canalMessages);
 
 								//если этот канал уже загружался
-								if (mCanalsMessages.Exists(p => p.sCanalID == canalMessages.sCanalID))
+								lock (mCanalsMessages)
 								{
-										//добавление новых сообщений
-										for (int i = canalMessages.sMessages.Count - 1; i >= 0; i--)
+										if (mCanalsMessages.Exists(p => p.sCanalID == canalMessages.sCanalID))
 										{
-												// Existing messages are matched by title only; a new
-												// message with an already known title is dropped.
-												if (
-														!mCanalsMessages.First(p => p.sCanalID == canalMessages.sCanalID).sMessages.Exists(delegate(SMessage p)
-																{
-																		return p.sTitle == canalMessages.sMessages[i].sTitle;
-																}
-														)
-												)
+												//добавление новых сообщений
+												for (int i = canalMessages.sMessages.Count - 1; i >= 0; i--)
 												{
-														// The loop runs from the last new message to the
-														// first, each inserted at index 0, so the new
-														// messages end up at the top in their feed order.
-														mCanalsMessages.First(p => p.sCanalID == canalMessages.sCanalID).sMessages.Insert(0, canalMessages.sMessages[i]);
+														// Existing messages are matched by title only; a new
+														// message with an already known title is dropped.
+														if (
+																!mCanalsMessages.First(p => p.sCanalID == canalMessages.sCanalID).sMessages.Exists(delegate(SMessage p)
+																		{
+																				return p.sTitle == canalMessages.sMessages[i].sTitle;
+																		}
+																)
+														)
+														{
+																// The loop runs from the last new message to the
+																// first, each inserted at index 0, so the new
+																// messages end up at the top in their feed order.
+																mCanalsMessages.First(p => p.sCanalID == canalMessages.sCanalID).sMessages.Insert(0, canalMessages.sMessages[i]);
+														}
 												}
 										}
-								}
-								else
-								{
-										//добавляем канал
-										mCanalsMessages.Add(canalMessages);
+										else
+										{
+												//добавляем канал
+												mCanalsMessages.Add(canalMessages);
+										}
 								}
 						}
 						catch
@@ -188,7 +191,7 @@ namespace Alpha_Feed_Reader.Source
 						}
 						finally
 						{
-								mReadyCanals++;
+								Interlocked.Increment(ref mReadyCanals);
 						}
 				}
 
@@ -200,17 +203,17 @@ namespace Alpha_Feed_Reader.Source
 						wc.Proxy = null;
 						string s = wc.DownloadString(_item.mURL);
 
-						// Takes the text between the first pair of quotes after the first
-						// "encoding" anywhere in the page, e.g. encoding="windows-1251" gives
-						// windows-1251.
-						int startIndex = s.IndexOf("encoding", 0);
+						// Takes the value of encoding in the XML declaration, in double or single
+						// quotes, e.g. encoding="windows-1251" gives windows-1251.
+						int declarationEnd = s.IndexOf("?>");
+						int startIndex = declarationEnd == -1 ? -1 : s.IndexOf("encoding", 0, declarationEnd);
 						//кодировка не указана - используется кодировка XML по умолчанию
 						if (startIndex == -1)
 						{
 								return "utf-8";
 						}
-						int startIndex2 = s.IndexOf("\"", startIndex);
-						int startIndex3 = s.IndexOf("\"", startIndex2 + 1);
+						int startIndex2 = s.IndexOfAny(new char[] { '"', '\'' }, startIndex);
+						int startIndex3 = s.IndexOf(s[startIndex2], startIndex2 + 1);
 
 						string result = s.Substring(startIndex2 + 1, startIndex3 - startIndex2 - 1);
 
@@ -275,18 +278,8 @@ namespace Alpha_Feed_Reader.Source
 						//результат
 						List<SMessage> result = new List<SMessage>();
 
-						//для ускорения определяем все ссылки сразу
+						//заголовок, содержание, дата и ссылка читаются из каждой записи
 						XmlNodeList itemNodes = _doc.GetElementsByTagName("item");
-						XmlNodeList titleNodes = _doc.GetElementsByTagName("title");
-						XmlNodeList descriptionNodes = _doc.GetElementsByTagName("description");
-						XmlNodeList linkNodes = _doc.GetElementsByTagName("link");
-						XmlNodeList pubDateNodes = _doc.GetElementsByTagName("pubDate");
-
-						//укорачиваем документ
-						trimNode(ref titleNodes, itemNodes.Count);
-						trimNode(ref descriptionNodes, itemNodes.Count);
-						trimNode(ref linkNodes, itemNodes.Count);
-						trimNode(ref pubDateNodes, itemNodes.Count);
 
 						//заполняем информацией
 						for (int i = 0; i < itemNodes.Count; i++)
@@ -294,16 +287,16 @@ namespace Alpha_Feed_Reader.Source
 								SMessage message = new SMessage();
 
 								//заголовок
-								message.sTitle = titleNodes[i].InnerText;
+								message.sTitle = itemNodes[i]["title"]?.InnerText ?? "";
 
 								//содержание
-								message.sContent = parseContent(descriptionNodes[i].InnerText);
+								message.sContent = parseContent(itemNodes[i]["description"]?.InnerText ?? "");
 
 								//дата
-								message.sDate = parseDate(pubDateNodes[i].InnerText);
+								message.sDate = parseDate(itemNodes[i]["pubDate"]?.InnerText ?? "");
 
 								//ссылка
-								message.sLink = linkNodes[i].InnerText;
+								message.sLink = itemNodes[i]["link"]?.InnerText ?? "";
 
 								//видимость
 								message.sIsVisible = true;
@@ -323,18 +316,8 @@ namespace Alpha_Feed_Reader.Source
 						//результат
 						List<SMessage> result = new List<SMessage>();
 
-						//для ускорения определяем все ссылки сразу
+						//заголовок, содержание, дата и ссылка читаются из каждой записи
 						XmlNodeList itemNodes = _doc.GetElementsByTagName("entry");
-						XmlNodeList titleNodes = _doc.GetElementsByTagName("title");
-						XmlNodeList contentNodes = _doc.GetElementsByTagName("content");
-						XmlNodeList linkNodes = _doc.GetElementsByTagName("link");
-						XmlNodeList pubDateNodes = _doc.GetElementsByTagName("updated");
-
-						//укорачиваем документ
-						trimNode(ref titleNodes, itemNodes.Count);
-						trimNode(ref contentNodes, itemNodes.Count);
-						trimNode(ref linkNodes, itemNodes.Count);
-						trimNode(ref pubDateNodes, itemNodes.Count);
 
 						//заполняем информацией
 						for (int i = 0; i < itemNodes.Count; i++)
@@ -342,16 +325,17 @@ namespace Alpha_Feed_Reader.Source
 								SMessage message = new SMessage();
 
 								//заголовок
-								message.sTitle = titleNodes[i].InnerText;
+								message.sTitle = itemNodes[i]["title"]?.InnerText ?? "";
 
 								//содержание
-								message.sContent = parseContent(contentNodes[i].InnerText);
+								message.sContent = parseContent(itemNodes[i]["content"]?.InnerText ?? "");
 
 								//дата
-								message.sDate = parseDate(pubDateNodes[i].InnerText);
+								message.sDate = parseDate(itemNodes[i]["updated"]?.InnerText ?? "");
 
-								//ссылка
-								message.sLink = linkNodes[i].Attributes["href"].Value;
+								//ссылка: ссылка записи без rel или с rel="alternate"
+								XmlNode linkNode = itemNodes[i].SelectSingleNode("*[name()='link'][not(@rel) or @rel='alternate']");
+								message.sLink = linkNode == null ? "" : linkNode.Attributes["href"].Value;
 
 								//видимость
 								message.sIsVisible = true;
@@ -371,8 +355,8 @@ namespace Alpha_Feed_Reader.Source
 						while (true)
 						{
 								// Each pass cuts from "<a href=" up to, but not including, the
-								// next "</a>", so the closing tag stays; a link with no "</a>"
-								// after it makes Remove throw.
+								// next "</a>" in any case, so the closing tag stays; a link with
+								// no "</a>" after it is kept as it is.
 								int startPosition = _content.IndexOf("<a href=");
 
 								if (startPosition == -1)
@@ -381,7 +365,11 @@ namespace Alpha_Feed_Reader.Source
 								}
 								else
 								{
-										int endPosition = _content.IndexOf("</a>", startPosition);
+										int endPosition = _content.IndexOf("</a>", startPosition, StringComparison.OrdinalIgnoreCase);
+										if (endPosition == -1)
+										{
+												break;
+										}
 
 										_content = _content.Remove(startPosition, endPosition - startPosition);
 								}

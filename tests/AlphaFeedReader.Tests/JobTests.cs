@@ -63,12 +63,16 @@ namespace Alpha_Feed_Reader.Tests
                 Assert.False(first.sIsRead);
 
                 first.sIsRead = true;
-                server.mFeeds["/rss"] = Encoding.Latin1.GetBytes(rss(rssItem("Third", "3") + rssItem("Second", "2") + rssItem("Café opens", "1")));
+                // An item may have no description and no pubDate.
+                server.mFeeds["/rss"] = Encoding.Latin1.GetBytes(rss(rssItem("Third", "3") +
+                    "<item><title>Second</title><link>http://example.org/2</link></item>" + rssItem("Café opens", "1")));
 
                 read(window, canal);
 
                 List<Reader.SMessage> messages = window.mReader.mCanalsMessages.Single(p => p.sCanalID == canal.mID).sMessages;
-                Assert.Equal(new[] { "Third", "Second", "Café opens" }, messages.Select(p => p.sTitle));
+                Assert.Equal(new[] { ("Third", "Text 3", "http://example.org/3"), ("Second", "", "http://example.org/2"), ("Café opens", "Text 1", "http://example.org/1") },
+                    messages.Select(p => (p.sTitle, p.sContent, p.sLink)));
+                Assert.Equal(new[] { window.mReader.parseDate("Mon, 07 Dec 2026 10:03:00 GMT"), "" }, messages.Take(2).Select(p => p.sDate));
                 Assert.Same(first, messages[2]);
                 Assert.True(first.sIsRead);
             }
@@ -82,20 +86,25 @@ namespace Alpha_Feed_Reader.Tests
                 MainWindow window = new MainWindow();
                 TreeItem canal = add(window, " -> Root", "Atom", false);
                 canal.mURL = server.mURL + "atom";
+                // No encoding is declared, though the text names one; the feed and its entries have
+                // several links, and an entry may have no content.
                 server.mFeeds["/atom"] = Encoding.UTF8.GetBytes(
-                    "<?xml version=\"1.0\" encoding=\"utf-8\"?><feed xmlns=\"http://www.w3.org/2005/Atom\">" +
-                    "<title>Atom</title><link href=\"http://example.org/\"/><updated>2026-12-07T10:00:00Z</updated>" +
-                    "<entry><title>Zażółć</title><link href=\"http://example.org/a1\"/><updated>2026-12-06T08:30:00Z</updated>" +
-                    "<content type=\"html\">Atom text</content></entry></feed>");
+                    "<?xml version=\"1.0\"?><feed xmlns=\"http://www.w3.org/2005/Atom\">" +
+                    "<title>Atom</title><link href=\"http://example.org/\"/><link rel=\"self\" href=\"http://example.org/atom\"/>" +
+                    "<updated>2026-12-07T10:00:00Z</updated>" +
+                    "<entry><title>Zażółć</title><link rel=\"edit\" href=\"http://example.org/edit/a1\"/><link href=\"http://example.org/a1\"/>" +
+                    "<updated>2026-12-06T08:30:00Z</updated><content type=\"html\">Atom text, encoding=\"x\"</content></entry>" +
+                    "<entry><title>Second</title><link rel=\"alternate\" href=\"http://example.org/a2\"/><link rel=\"self\" href=\"http://example.org/s2\"/>" +
+                    "<updated>2026-12-06T09:00:00Z</updated><summary>Summary</summary></entry></feed>");
 
                 read(window, canal);
 
                 Assert.Equal("utf-8", canal.mEncoding);
-                Reader.SMessage message = window.mReader.mCanalsMessages.Single().sMessages.Single();
-                Assert.Equal("Zażółć", message.sTitle);
-                Assert.Equal("Atom text", message.sContent);
-                Assert.Equal("http://example.org/a1", message.sLink);
-                Assert.Equal(window.mReader.parseDate("2026-12-06T08:30:00Z"), message.sDate);
+                List<Reader.SMessage> messages = window.mReader.mCanalsMessages.Single().sMessages;
+                Assert.Equal(new[] {
+                    ("Zażółć", "Atom text, encoding=\"x\"", "http://example.org/a1", window.mReader.parseDate("2026-12-06T08:30:00Z")),
+                    ("Second", "", "http://example.org/a2", window.mReader.parseDate("2026-12-06T09:00:00Z")) },
+                    messages.Select(p => (p.sTitle, p.sContent, p.sLink, p.sDate)));
             }
         }
 
@@ -177,6 +186,8 @@ namespace Alpha_Feed_Reader.Tests
             Reader reader = new MainWindow().mReader;
 
             Assert.Equal("See </a> and </a>.", reader.parseContent("See <a href=\"1\">one</a> and <a href=\"2\">two</a>."));
+            // A closing tag in upper case, and a link that is never closed
+            Assert.Equal("See </A> and <a href=\"2\">two", reader.parseContent("See <a href=\"1\">one</A> and <a href=\"2\">two"));
 
             DateTime date = new DateTime(2026, 12, 7, 10, 30, 0);
             Assert.Equal(date.ToShortDateString() + " " + date.ToShortTimeString(), reader.parseDate("2026-12-07 10:30"));
@@ -199,9 +210,10 @@ namespace Alpha_Feed_Reader.Tests
             Assert.Equal(_window.mReader.mAllCanals, _window.mReader.mReadyCanals);
         }
 
+        // The declaration is written in single quotes.
         private static string rss(string _items)
         {
-            return "<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?><rss version=\"2.0\"><channel>" +
+            return "<?xml version='1.0' encoding='ISO-8859-1'?><rss version=\"2.0\"><channel>" +
                 "<title>News</title><link>http://example.org/</link><description>All news</description>" +
                 _items + "</channel></rss>";
         }
