@@ -43,9 +43,9 @@ namespace Alpha_Feed_Reader.Source
         #region Конструктор
         public TreeItem()
         {
-            // The ID is random in 0..9999 and not checked for uniqueness, so two items can share
-            // an ID.
-            mID = RandomClass.getNext(10000);
+            // The ID is random over the whole non-negative int range, so even a large tree is
+            // unlikely to hold two items with the same ID.
+            mID = RandomClass.getNext();
             mName = "";
             mDescription = "";
             mIsCatalog = false;

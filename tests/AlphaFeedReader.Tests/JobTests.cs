@@ -40,6 +40,10 @@ namespace Alpha_Feed_Reader.Tests
             Assert.Same(canal, window.mTreeParser.getTreeItemByID(canal.mID));
             Assert.Equal(new[] { " -> Root", " -> Root -> World", " -> Root -> World -> News", " -> Root -> World -> News -> Sport" },
                 window.mTreeParser.getFoldersTree());
+
+            // However many canals there are, each is found by its own ID.
+            List<TreeItem> canals = Enumerable.Range(0, 500).Select(p => add(window, " -> Root -> World", "Canal " + p, false)).ToList();
+            Assert.All(canals, p => Assert.Same(p, window.mTreeParser.getTreeItemByID(p.mID)));
         }
 
         [Fact]
