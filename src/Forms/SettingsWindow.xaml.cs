@@ -57,22 +57,17 @@ namespace Alpha_Feed_Reader.Forms
         {
             //Проверка интервала автообновления
             int refreshFrequency;
-            if (!int.TryParse(refresh_every_value.Text.Trim(), out refreshFrequency))
+            if (!int.TryParse(refresh_every_value.Text.Trim(), out refreshFrequency)
+                || (refreshFrequency < 1 && (bool)automatic_refresh_value.IsChecked))
             {
-                // A non-number leaves the window open with the box marked red; nothing is saved,
-                // not even in memory, and the registry is not touched.
+                // A non-number, or with automatic refresh on a value below 1, leaves the window
+                // open with the box marked red; nothing is saved, not even in memory, and the
+                // registry is not touched.
                 refresh_every_value.Background = new SolidColorBrush(Color.FromRgb(255, 0, 0));
             }
             else
             {
                 mSettings.mSettings.sRefreshFrequency = refreshFrequency;
-
-                // A value below 1 only turns the box red; the remaining settings are still saved
-                // and the window closes, so the stored interval can end up as 0 or negative.
-                if (mSettings.mSettings.sRefreshFrequency < 1)
-                {
-                    refresh_every_value.Background = new SolidColorBrush(Color.FromRgb(255, 0, 0));
-                }
 
                 // IsChecked is a nullable bool; the cast relies on these checkboxes never being in
                 // the indeterminate state.
@@ -109,10 +104,11 @@ namespace Alpha_Feed_Reader.Forms
         {
             // Opens the per-user Run key; a value named "Alpha Feed Reader" there makes Windows
             // start the program at logon.
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-
-            if (rk.GetValue("Alpha Feed Reader") == null)
-                return false;
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+            {
+                if (rk.GetValue("Alpha Feed Reader") == null)
+                    return false;
+            }
 
             return true;
         }
@@ -120,22 +116,24 @@ namespace Alpha_Feed_Reader.Forms
         //Добавление в автозагрузку
         public void addToAutostart()
         {
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-
-            // The value is written only when absent, so an entry pointing at an older path of the
-            // executable is kept unchanged.
-            if (!IsStartupItem())
-                rk.SetValue("Alpha Feed Reader", "\"" + Process.GetCurrentProcess().MainModule.FileName + "\"");
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+            {
+                // The value is written only when absent, so an entry pointing at an older path of
+                // the executable is kept unchanged.
+                if (!IsStartupItem())
+                    rk.SetValue("Alpha Feed Reader", "\"" + Process.GetCurrentProcess().MainModule.FileName + "\"");
+            }
         }
 
         //Удаление из автозагрузки
         public void removeFromAutostart()
         {
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-
-            // The false argument means a missing value would not throw.
-            if (IsStartupItem())
-                rk.DeleteValue("Alpha Feed Reader", false);
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+            {
+                // The false argument means a missing value would not throw.
+                if (IsStartupItem())
+                    rk.DeleteValue("Alpha Feed Reader", false);
+            }
         }
         #endregion
 
