@@ -70,7 +70,7 @@ namespace Alpha_Feed_Reader.Source
                         }
                     }
                 }
-                else 
+                else if (dirs[i].Length != 0)
                 {
                     start = false;
                 }
