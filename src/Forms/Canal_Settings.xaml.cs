@@ -63,11 +63,11 @@ namespace Alpha_Feed_Reader.Forms
             }
             else if (mMode == E_MODE.M_EDIT)
             {
-                // Keep the name from before the edit, because the old parent's child is found by
-                // name once mName has already been overwritten.
-                string oldName = mEditItem.mName;
                 mEditItem.mName = name_value.Text;
                 mEditItem.mDescription = description_value.Text;
+                // A new address may be in another encoding, so it is detected again.
+                if (mEditItem.mURL != url_value.Text)
+                    mEditItem.mEncoding = "";
                 mEditItem.mURL = url_value.Text;
                 // Only a changed parent path moves the item; a rename alone stays in place with
                 // the same object.
@@ -75,11 +75,11 @@ namespace Alpha_Feed_Reader.Forms
                 {
                     TreeItem delPar = mTreeParser.getTreeItem(mEditItem.mPath);
                     TreeItem newPar = mTreeParser.getTreeItem(parent_catalog_value.Text);
-                    // Removes only the first child whose name matches the old name; if no child
-                    // matches, nothing is removed but the item is still added to the new parent.
+                    // Removes the edited item itself, not a sibling with the same name; if it is
+                    // not found, nothing is removed but the item is still added to the new parent.
                     for (int i = 0; i < delPar.mItems.Count; ++i)
                     {
-                        if (delPar.mItems[i].mName == oldName)
+                        if (delPar.mItems[i] == mEditItem)
                         {
                             delPar.mItems.RemoveAt(i);
                             break;

@@ -62,9 +62,6 @@ namespace Alpha_Feed_Reader.Forms
             }
             else if (mMode == E_MODE.M_EDIT)
             {
-                // The old name is needed to find this folder among the old parent's children after
-                // the rename below.
-                string oldName = mEditItem.mName;
                 mEditItem.mName = name_value.Text;
                 mEditItem.mDescription = description_value.Text;
                 // The folder moves only when the chosen parent path differs from its current one.
@@ -72,11 +69,10 @@ namespace Alpha_Feed_Reader.Forms
                 {
                     TreeItem delPar = mTreeParser.getTreeItem(mEditItem.mPath);
                     TreeItem newPar = mTreeParser.getTreeItem(parent_catalog_value.Text);
-                    // Removal stops at the first child named like the old name; a second child
-                    // with the same name stays.
+                    // Removes the folder itself, not a sibling with the same name.
                     for (int i = 0; i < delPar.mItems.Count; ++i)
                     {
-                        if (delPar.mItems[i].mName == oldName)
+                        if (delPar.mItems[i] == mEditItem)
                         {
                             delPar.mItems.RemoveAt(i);
                             break;
