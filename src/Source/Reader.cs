@@ -260,18 +260,6 @@ namespace Alpha_Feed_Reader.Source
 						return result;
 				}
 
-				//укорачивание документа
-				public void trimNode(ref XmlNodeList _node, int _count)
-				{
-						// Removes nodes from the front until Count equals _count; the list is
-						// live, so each removal lowers Count, and the removed nodes leave the
-						// document.
-						while (_node.Count > _count)
-						{
-								_node[0].ParentNode.RemoveChild(_node[0]);
-						}
-				}
-
 				//получить сообщения RSS
 				public List<SMessage> getRSSMessages(XmlDocument _doc)
 				{
