@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Alpha_Feed_Reader.Tests
 {
-    public class JobTests
+    public class FeedReaderTests
     {
         // Adding and moving as CatalogSettings and CanalSettings do: the parent is the item that
         // getTreeItem finds for the chosen path of getFoldersTree.
