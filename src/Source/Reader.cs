@@ -212,10 +212,10 @@ namespace Alpha_Feed_Reader.Source
 						{
 								return "utf-8";
 						}
-						int startIndex2 = s.IndexOfAny(new char[] { '"', '\'' }, startIndex);
-						int startIndex3 = s.IndexOf(s[startIndex2], startIndex2 + 1);
+						int openingQuote = s.IndexOfAny(new char[] { '"', '\'' }, startIndex);
+						int closingQuote = s.IndexOf(s[openingQuote], openingQuote + 1);
 
-						string result = s.Substring(startIndex2 + 1, startIndex3 - startIndex2 - 1);
+						string result = s.Substring(openingQuote + 1, closingQuote - openingQuote - 1);
 
 						return result;
 				}
