@@ -29,11 +29,10 @@ namespace Alpha_Feed_Reader.Forms
             mMainWindow = _mainWindow;
             mMode = _mode;
             InitializeComponent();
-            mFoldersTree = new ObservableCollection<string>();
             mTreeParser = new TreeParser(mMainWindow);
             mEditItem = null;
-            // The list from getFoldersTree replaces the empty collection made just above, and
-            // becomes the combo box source, so index 0 is its first entry.
+            // The list from getFoldersTree becomes the combo box source, so index 0 is its first
+            // entry.
             mFoldersTree = mTreeParser.getFoldersTree();
             parent_catalog_value.ItemsSource = mFoldersTree;
             parent_catalog_value.SelectedIndex = 0;

@@ -31,7 +31,6 @@ namespace Alpha_Feed_Reader.Forms
             mMainWindow = _mainWindow;
             mMode = _mode;
             InitializeComponent();
-            mFoldersTree = new ObservableCollection<string>();
             mTreeParser = new TreeParser(mMainWindow);
             mEditItem = null;
             mFoldersTree = mTreeParser.getFoldersTree();

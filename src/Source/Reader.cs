@@ -146,7 +146,6 @@ namespace Alpha_Feed_Reader.Source
 								}
 
 								//загрузка новых сообщений
-								canalMessages.sMessages = new List<SMessage>();
 								canalMessages.sMessages = getMessages(canalMessages);
 
 								//если этот канал уже загружался
