@@ -63,7 +63,7 @@ namespace Alpha_Feed_Reader.Forms
                 // A non-number, or with automatic refresh on a value below 1, leaves the window
                 // open with the box marked red; nothing is saved, not even in memory, and the
                 // registry is not touched.
-                refresh_every_value.Background = new SolidColorBrush(Color.FromRgb(255, 0, 0));
+                refresh_every_value.Background = new SolidColorBrush(Colors.Red);
             }
             else
             {
