@@ -31,14 +31,14 @@ namespace Alpha_Feed_Reader.Source
                 read.Close();
 
                 XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<TreeItem>));
-                ObservableCollection<TreeItem> mData = (ObservableCollection<TreeItem>)serializer.Deserialize(stringRead);
+                ObservableCollection<TreeItem> data = (ObservableCollection<TreeItem>)serializer.Deserialize(stringRead);
 
                 // The items are copied into the existing collection instead of assigning a new
                 // one, so bindings to this collection stay valid; the default Root item is removed
                 // first.
                 mMainWindow.mTree.mTree.Clear();
-                for (int i = 0; i < mData.Count; i++)
-                    mMainWindow.mTree.mTree.Add(mData[i]);
+                for (int i = 0; i < data.Count; i++)
+                    mMainWindow.mTree.mTree.Add(data[i]);
             }
         }
         #endregion
